@@ -31,6 +31,7 @@ namespace DirectXchange
 
         private void DlgPassword_Load(object sender, EventArgs e)
         {
+            txtPassword.Text = _password;
             txtPassword.Focus();
         }
 
@@ -58,7 +59,7 @@ namespace DirectXchange
             get
             {
                 // This reads the box on every call, so it returns what is typed now. The setter
-                // only stores the field and leaves the box as it is.
+                // only stages the value, and Load puts it into the box.
                 _password = txtPassword.Text;
                 return _password;
             }
@@ -116,6 +117,7 @@ namespace DirectXchange
             // 
             // btnOK
             // 
+            this.btnOK.DialogResult = DialogResult.OK;
             this.btnOK.Location = new Point(89, 143);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new Size(75, 23);
