@@ -633,6 +633,14 @@ namespace DirectXchange
                 proc.StartInfo.Arguments = "\"" + Path.GetTempPath() + ZipContentsList.SelectedItems[0].Text + "\"";
             }
 
+            // Mono finds xdg-open for a document but does not run it, so the document is handed to
+            // xdg-open, the desktop's handler, here.
+            if (ft.Length > 0 && Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                proc.StartInfo.Arguments = "\"" + proc.StartInfo.FileName + "\"";
+                proc.StartInfo.FileName = "xdg-open";
+            }
+
             // Open the extracted file.
             proc.Start();
         }
