@@ -137,7 +137,7 @@ namespace DirectXchange
             if (_maputils != null)
             {
                 _maputils.Cleanup();
-                Marshal.ReleaseComObject(_maputils);
+                if (Marshal.IsComObject(_maputils)) Marshal.ReleaseComObject(_maputils);
             }
         }
 
@@ -270,14 +270,14 @@ namespace DirectXchange
             while (_table != null);
 
             // release them all gracefully
-            if (_rdoMailItem != null) Marshal.ReleaseComObject(_rdoMailItem);
-            if (_olMailItem != null) Marshal.ReleaseComObject(_olMailItem);
-            if (_rdoMAPITable != null) Marshal.ReleaseComObject(_rdoMAPITable);
-            if (_filter != null) Marshal.ReleaseComObject(_filter);
-            if (_prop != null) Marshal.ReleaseComObject(_prop);
-            if (_rdoFolder != null) Marshal.ReleaseComObject(_rdoFolder);
-            if (_olCopyMailItem != null) Marshal.ReleaseComObject(_olCopyMailItem);
-            if (attachments != null) Marshal.ReleaseComObject(attachments);
+            if (_rdoMailItem != null && Marshal.IsComObject(_rdoMailItem)) Marshal.ReleaseComObject(_rdoMailItem);
+            if (_olMailItem != null && Marshal.IsComObject(_olMailItem)) Marshal.ReleaseComObject(_olMailItem);
+            if (_rdoMAPITable != null && Marshal.IsComObject(_rdoMAPITable)) Marshal.ReleaseComObject(_rdoMAPITable);
+            if (_filter != null && Marshal.IsComObject(_filter)) Marshal.ReleaseComObject(_filter);
+            if (_prop != null && Marshal.IsComObject(_prop)) Marshal.ReleaseComObject(_prop);
+            if (_rdoFolder != null && Marshal.IsComObject(_rdoFolder)) Marshal.ReleaseComObject(_rdoFolder);
+            if (_olCopyMailItem != null && Marshal.IsComObject(_olCopyMailItem)) Marshal.ReleaseComObject(_olCopyMailItem);
+            if (attachments != null && Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
 
             // Get the file name to open
             String zipFilename = System.IO.Path.GetTempPath() + "DirectXchange\\" + System.IO.Path.GetFileName(_filenametemplate) + ".zip";
