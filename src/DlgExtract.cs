@@ -574,7 +574,7 @@ namespace DirectXchange
             }
             else
             {
-                if ((e.KeyState == 0))
+                if ((e.KeyState == 0) && Control.MouseButtons == MouseButtons.None)
                 {
                     dataObj.SetData("InShellDragLoop", 0);
                     e.Action = System.Windows.Forms.DragAction.Drop;
