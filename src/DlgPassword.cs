@@ -31,7 +31,9 @@ namespace DirectXchange
 
         private void DlgPassword_Load(object sender, EventArgs e)
         {
-            txtPassword.Text = _password;
+            // Until OK is clicked the dialog counts as cancelled, so closing it with the close box
+            // or Alt+F4 cancels it too.
+            _cancelled = true;
             txtPassword.Focus();
         }
 
@@ -59,13 +61,14 @@ namespace DirectXchange
             get
             {
                 // This reads the box on every call, so it returns what is typed now. The setter
-                // only stages the value, and Load puts it into the box.
+                // puts its value into the box.
                 _password = txtPassword.Text;
                 return _password;
             }
             set
             {
                 _password = value;
+                txtPassword.Text = value;
             }
         }
 

@@ -130,6 +130,10 @@ namespace DirectXchange
 
         private void DlgSendOptions_Load(object sender, EventArgs e)
         {
+            // Until OK is clicked the dialog counts as cancelled, so closing it with the close box
+            // cancels it too.
+            _cancelled = true;
+
             CBWrapperCompressionLevel wCLh;
             wCLh = new CBWrapperCompressionLevel("Highest", CompressionLevel.Highest);
             cmbCompressionLevel.Items.Add(wCLh);

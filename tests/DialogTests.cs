@@ -26,15 +26,22 @@ namespace DirectXchange.Tests
         }
 
         [Fact]
-        public void CancelSetsCancelled()
+        public void CancelOrTheCloseBoxSetsCancelled()
         {
-            using (DlgPassword dlg = new DlgPassword())
-            {
-                Ui.When(() => dlg.Visible, () => Ui.Find<Button>(dlg, "btnCancel").PerformClick());
-                Ui.ShowDialog(dlg);
+            foreach (bool closeBox in new[] { false, true })
+                using (DlgPassword dlg = new DlgPassword())
+                {
+                    Ui.When(() => dlg.Visible, delegate
+                    {
+                        if (closeBox)
+                            dlg.Close();
+                        else
+                            Ui.Find<Button>(dlg, "btnCancel").PerformClick();
+                    });
+                    Ui.ShowDialog(dlg);
 
-                Assert.True(dlg.Cancelled);
-            }
+                    Assert.True(dlg.Cancelled);
+                }
         }
 
         [Fact]
@@ -111,6 +118,18 @@ namespace DirectXchange.Tests
 
                 Assert.Equal(new[] { "Send Options: The passwords do not match." }, boxes);
                 Assert.True(openAfterWarning);
+                Assert.True(dlg.Cancelled);
+            }
+        }
+
+        [Fact]
+        public void TheCloseBoxSetsCancelled()
+        {
+            using (DlgSendOptions dlg = new DlgSendOptions())
+            {
+                Ui.When(() => dlg.Visible, () => dlg.Close());
+                Ui.ShowDialog(dlg);
+
                 Assert.True(dlg.Cancelled);
             }
         }
