@@ -620,7 +620,11 @@ namespace DirectXchange
             UnzipFiles(Path.GetTempPath(), ZipContentsList.SelectedItems, true);
             string ext = Path.GetExtension(ZipContentsList.SelectedItems[0].Text);
             string ft = GetFileType(ext);
-            
+            // GetFileType names a type with no association after its extension. Such a file goes to
+            // the viewer.
+            if (ft == ext.Substring(ext.LastIndexOf('.') + 1).ToUpper() + " File")
+                ft = "";
+
             // Process the file
             Process proc = new Process();
             if (ft.Length > 0)
@@ -697,7 +701,8 @@ namespace DirectXchange
                 if (extKey != null && (string)extKey.GetValue("", ext) != ext)
                 {
                     extKey = classRoot.OpenSubKey((string)extKey.GetValue("", ext));
-                    result = (string)extKey.GetValue("");
+                    if (extKey != null)
+                        result = (string)extKey.GetValue("", "");
                 }
                 else
                 {

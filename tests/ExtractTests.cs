@@ -320,11 +320,16 @@ namespace DirectXchange.Tests
                         list.Items[0].Selected = true;
                         list.ContextMenuStrip.Items["mnuViewFile"].PerformClick();
                         WaitForLines(log, 1);
-                        // A type whose class has an empty name is shown by the viewer.
-                        Registry.ClassesRoot.CreateSubKey(".txt").SetValue("", "test.emptyname");
-                        Registry.ClassesRoot.CreateSubKey("test.emptyname").SetValue("", "");
-                        typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
-                        opened = WaitForLines(log, 2);
+                        // Then a class with a name, a missing class and a class without a name.
+                        Registry.ClassesRoot.CreateSubKey("test.named").SetValue("", "Text");
+                        Registry.ClassesRoot.CreateSubKey("test.noname");
+                        int count = 1;
+                        foreach (String type in new[] { "test.named", "test.missing", "test.noname" })
+                        {
+                            Registry.ClassesRoot.CreateSubKey(".txt").SetValue("", type);
+                            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+                            opened = WaitForLines(log, ++count);
+                        }
                     });
                 }
             }
@@ -332,11 +337,12 @@ namespace DirectXchange.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", path);
                 Registry.ClassesRoot.DeleteSubKeyTree(".txt", false);
-                Registry.ClassesRoot.DeleteSubKeyTree("test.emptyname", false);
+                Registry.ClassesRoot.DeleteSubKeyTree("test.named", false);
+                Registry.ClassesRoot.DeleteSubKeyTree("test.noname", false);
             }
 
             Assert.Equal("TXT File", fileType);
-            Assert.Equal(new[] { "xdg-open " + file, "viewer " + file }, opened);
+            Assert.Equal(new[] { "viewer " + file, "xdg-open " + file, "viewer " + file, "viewer " + file }, opened);
             Assert.Equal(Readme, File.ReadAllText(file));
         }
 
