@@ -254,6 +254,9 @@ namespace DirectXchange
                 
                 if (_table != null)
                 {
+                    // release the previous match's message and attachments before taking the next
+                    if (_olCopyMailItem != null && Marshal.IsComObject(_olCopyMailItem)) Marshal.ReleaseComObject(_olCopyMailItem);
+                    if (attachments != null && Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
                     _matchingColumns = (object[])_table[0];
                     _matchingRow = (object[])_table[1];
                     _targetEntryId = _maputils.HrArrayToString(_matchingColumns);
@@ -500,7 +503,7 @@ namespace DirectXchange
         /// <param name="e">Event arguments</param>
         private void zipEvents_ByteProgression(object sender, ByteProgressionEventArgs e)
         {
-            progress.Value = e.AllFilesBytes.Percent % 100; // All files ALL tasks.
+            progress.Value = e.AllFilesBytes.Percent; // All files ALL tasks.
         }
 
         #region Drag and Drop Handlers
@@ -668,6 +671,7 @@ namespace DirectXchange
             if (regkey != null)
             {
                 installdir = (string)regkey.GetValue("InstallDir", null);
+                regkey.Close();
             }
 
             if (installdir != null)
