@@ -454,21 +454,21 @@ namespace DirectXchange
 
                     if (!overwrite && File.Exists(Destination + item.File.FullName))
                     {
-                        DlgOverwrite DlgOverwrite = new DlgOverwrite(Destination + item.File.FullName, item.File);
-                        DlgOverwrite.Owner = this;
-                        DlgOverwrite.ShowDialog();
+                        DlgOverwrite dlgOverwrite = new DlgOverwrite(Destination + item.File.FullName, item.File);
+                        dlgOverwrite.Owner = this;
+                        dlgOverwrite.ShowDialog();
 
-                        if (DlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resCancel)
+                        if (dlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resCancel)
                             break;
-                        else if (DlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resNo)
+                        else if (dlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resNo)
                             continue;
-                        else if (DlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resYes)
+                        else if (dlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resYes)
                         {
                             item.File.CopyTo(_zipEvents, null, path, true);
                             status.Text = "File(s) unzipped successfully";
                             continue;
                         }
-                        else if (DlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resYesAll)
+                        else if (dlgOverwrite.Result == DlgOverwrite.DlgOvrResult.resYesAll)
                         {
                             item.File.CopyTo(_zipEvents, null, path, true);
                             status.Text = "File(s) unzipped successfully";
