@@ -199,14 +199,14 @@ namespace DirectXchange
             Interop.Outlook._MailItem _olCopyMailItem = null;
             Interop.Outlook.Attachments attachments = null;
             SafeMailItem _rdoMailItem;
-            Interop.Outlook.MAPIFolder _rdoFolder;
+            Interop.Outlook.MAPIFolder _olFolder;
             MAPITable _rdoMAPITable;
             TableFilter _filter;
             RestrictionProperty _prop;
             int _proptag;
-            object[] _table = null;
-            object[] _matchingColumns;
-            object[] _matchingRow;
+            object[] _row = null;
+            object[] _entryIdBytes;
+            object[] _storeIdBytes;
             object _targetEntryId;
             object _targetStoreId;
             string _filenametemplate;
@@ -234,9 +234,9 @@ namespace DirectXchange
             status.Text = "Extracting file(s)...";
             this.Cursor = Cursors.WaitCursor;
 
-            _rdoFolder = (Interop.Outlook.MAPIFolder)_olMailItem.Parent;
+            _olFolder = (Interop.Outlook.MAPIFolder)_olMailItem.Parent;
             _rdoMAPITable = new Redemption.MAPITable();
-            _rdoMAPITable.Item = _rdoFolder.Items;
+            _rdoMAPITable.Item = _olFolder.Items;
             _filter = _rdoMAPITable.Filter;
             _filter.Clear();
             _prop = (RestrictionProperty)_filter.SetKind(RestrictionKind.rkProperty);
@@ -250,17 +250,17 @@ namespace DirectXchange
             _rdoMAPITable.GoToFirst();
             do
             {
-                _table = (object[])_rdoMAPITable.GetRow();
+                _row = (object[])_rdoMAPITable.GetRow();
                 
-                if (_table != null)
+                if (_row != null)
                 {
                     // release the previous match's message and attachments before taking the next
                     if (_olCopyMailItem != null && Marshal.IsComObject(_olCopyMailItem)) Marshal.ReleaseComObject(_olCopyMailItem);
                     if (attachments != null && Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
-                    _matchingColumns = (object[])_table[0];
-                    _matchingRow = (object[])_table[1];
-                    _targetEntryId = _maputils.HrArrayToString(_matchingColumns);
-                    _targetStoreId = _maputils.HrArrayToString(_matchingRow);
+                    _entryIdBytes = (object[])_row[0];
+                    _storeIdBytes = (object[])_row[1];
+                    _targetEntryId = _maputils.HrArrayToString(_entryIdBytes);
+                    _targetStoreId = _maputils.HrArrayToString(_storeIdBytes);
                     _olCopyMailItem = (Interop.Outlook._MailItem)_olApp.GetNamespace("MAPI").GetItemFromID((string)_targetEntryId, _targetStoreId);
                     attachments = _olCopyMailItem.Attachments;
                     for (int i = attachments.Count; i >= 1; i--)
@@ -270,7 +270,7 @@ namespace DirectXchange
                     }
                 }
             }
-            while (_table != null);
+            while (_row != null);
 
             // release them all gracefully
             if (_rdoMailItem != null && Marshal.IsComObject(_rdoMailItem)) Marshal.ReleaseComObject(_rdoMailItem);
@@ -278,7 +278,7 @@ namespace DirectXchange
             if (_rdoMAPITable != null && Marshal.IsComObject(_rdoMAPITable)) Marshal.ReleaseComObject(_rdoMAPITable);
             if (_filter != null && Marshal.IsComObject(_filter)) Marshal.ReleaseComObject(_filter);
             if (_prop != null && Marshal.IsComObject(_prop)) Marshal.ReleaseComObject(_prop);
-            if (_rdoFolder != null && Marshal.IsComObject(_rdoFolder)) Marshal.ReleaseComObject(_rdoFolder);
+            if (_olFolder != null && Marshal.IsComObject(_olFolder)) Marshal.ReleaseComObject(_olFolder);
             if (_olCopyMailItem != null && Marshal.IsComObject(_olCopyMailItem)) Marshal.ReleaseComObject(_olCopyMailItem);
             if (attachments != null && Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
 
