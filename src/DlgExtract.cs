@@ -222,7 +222,7 @@ namespace DirectXchange
             _proptag = _rdoMailItem.GetIDsFromNames("{00020386-0000-0000-C000-000000000046}", "x-DirectXchange-Filename");
             _proptag = _proptag | 0x0000001E;
 
-            _filenametemplate = (string)(_rdoMailItem.get_Fields(_proptag));
+            _filenametemplate = (string)_rdoMailItem.get_Fields(_proptag);
 
             if (_filenametemplate == null)
             {
@@ -447,7 +447,7 @@ namespace DirectXchange
                     else
                     {
                         // Check for and create directory structure in destination folder
-                        AbstractFolder dir = dest.GetFolder((((FileSystemItem)item.File.ParentFolder).FullName).Substring(1));
+                        AbstractFolder dir = dest.GetFolder(item.File.ParentFolder.FullName.Substring(1));
                         if (!dir.Exists) dir.Create();
                         path = dir;
                     }
@@ -590,7 +590,7 @@ namespace DirectXchange
         }
 
         /// <summary>
-        /// Fucntion to create a temporary file name
+        /// Function to create a temporary file name
         /// </summary>
         /// <param name="name">The file to create</param>
         private string CreateTemporaryFileName(string name)
