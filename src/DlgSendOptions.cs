@@ -134,31 +134,17 @@ namespace DirectXchange
             // cancels it too.
             _cancelled = true;
 
-            CBWrapperCompressionLevel wCLh;
-            wCLh = new CBWrapperCompressionLevel("Highest", CompressionLevel.Highest);
-            cmbCompressionLevel.Items.Add(wCLh);
-            CBWrapperCompressionLevel wCLn;
-            wCLn = new CBWrapperCompressionLevel("Normal", CompressionLevel.Normal);
-            cmbCompressionLevel.Items.Add(wCLn);
-            CBWrapperCompressionLevel wCLlo;
-            wCLlo = new CBWrapperCompressionLevel("Lowest", CompressionLevel.Lowest);
-            cmbCompressionLevel.Items.Add(wCLlo);
-            CBWrapperCompressionLevel wCLnone;
-            wCLnone = new CBWrapperCompressionLevel("None", CompressionLevel.None);
-            cmbCompressionLevel.Items.Add(wCLnone);
+            cmbCompressionLevel.Items.Add(new CBWrapperCompressionLevel("Highest", CompressionLevel.Highest));
+            cmbCompressionLevel.Items.Add(new CBWrapperCompressionLevel("Normal", CompressionLevel.Normal));
+            cmbCompressionLevel.Items.Add(new CBWrapperCompressionLevel("Lowest", CompressionLevel.Lowest));
+            cmbCompressionLevel.Items.Add(new CBWrapperCompressionLevel("None", CompressionLevel.None));
             // The items must be added before this call, because it searches them by value. If the
             // staged level is not one of the four, nothing is selected.
             setCompressionLevel(_compressionLevel);
 
-            CBWrapperCompressionMethod wCD;
-            wCD = new CBWrapperCompressionMethod("Deflated", CompressionMethod.Deflated);
-            cmbCompressionMethod.Items.Add(wCD);
-            CBWrapperCompressionMethod wCD64;
-            wCD64 = new CBWrapperCompressionMethod("Deflated64", CompressionMethod.Deflated64);
-            cmbCompressionMethod.Items.Add(wCD64);
-            CBWrapperCompressionMethod wCS;
-            wCS = new CBWrapperCompressionMethod("Stored", CompressionMethod.Stored);
-            cmbCompressionMethod.Items.Add(wCS);
+            cmbCompressionMethod.Items.Add(new CBWrapperCompressionMethod("Deflated", CompressionMethod.Deflated));
+            cmbCompressionMethod.Items.Add(new CBWrapperCompressionMethod("Deflated64", CompressionMethod.Deflated64));
+            cmbCompressionMethod.Items.Add(new CBWrapperCompressionMethod("Stored", CompressionMethod.Stored));
             setCompressionMethod(_compressionMethod);
 
             chkPassword.Checked = _passwordprotect;
@@ -212,8 +198,8 @@ namespace DirectXchange
 
             foreach (var item in cmbCompressionMethod.Items)
             {
-                CBWrapperCompressionMethod cbwi = (CBWrapperCompressionMethod)item;
-                if (cbwi.val == val)
+                CBWrapperCompressionMethod wrapperItem = (CBWrapperCompressionMethod)item;
+                if (wrapperItem.val == val)
                 {
                     cmbCompressionMethod.SelectedIndex = count;
                     break;
